@@ -27,13 +27,14 @@ namespace Undying
     public class TwitchManager : MonoBehaviour
     {
         private const bool TwitchRewardCostumeEnabled = true;
-        private const string TwitchAPIBaseUrl = "https://api.twitch.tv/helix";
+        private static string TwitchAPIBaseUrl => System.Environment.GetEnvironmentVariable("TWITCH_API_BASE_URL") ?? "https://api.twitch.tv/helix";
         private const string clientId = "YOUR_CLIENT_ID";
         private const string accessToken = "YOUR_ACCESS_TOKEN";
 
         public static TwitchManager Instance;
 
 
+        [RuntimeInitializeOnLoadMethod]
         public static void RuntimeInitialize()
         {
             var twitchManager = new GameObject("TwitchManager");
@@ -123,7 +124,7 @@ namespace Undying
 
         public bool CheckTwitchReward(string rewardId)
         {
-            return TwitchRewardCostumeEnabled;
+            return TwitchRewardCostumeEnabled && Undying.Costumes.CostumeManager.AdditionalUnlockedCostumes.Contains(rewardId);
         }
     }
 }
