@@ -100,6 +100,8 @@ namespace Undying
                 request.SetRequestHeader("Client-ID", clientId);
                 request.SetRequestHeader("Authorization", "Bearer " + accessToken);
 
+                yield return request.SendWebRequest();
+
                 if (request.result == UnityWebRequest.Result.ProtocolError || request.result == UnityWebRequest.Result.ConnectionError)
                 {
                     Debug.LogError(request.error);

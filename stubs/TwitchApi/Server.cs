@@ -1,4 +1,4 @@
-// A small stand-in for the Twitch API's drops entitlements: it serves only the drops it is handed.
+// A small stand-in for the Twitch API's drops entitlements.
 using System.Net;
 using System.Text.Json;
 using System.Text.Json.Nodes;
