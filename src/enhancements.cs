@@ -76,13 +76,13 @@ namespace Undying
                 {
                     Debug.Log(request.downloadHandler.text);
                     GetDropsEntitlementsResponse response = JsonUtility.FromJson<GetDropsEntitlementsResponse>(request.downloadHandler.text);
-                    foreach (DropEntitlement entitlements in response.data)
+                    foreach (DropEntitlement entitlement in response.data)
                     {
                         // Iterate the entitlements to unlock a costume.
-                        if (entitlements.benefit_id == "Anling_012_Body")
+                        if (entitlement.benefit_id == "Anling_012_Body")
                         {
                             Debug.Log("Anling_012_Body");
-                            Undying.Costumes.CostumeManager.AdditionalUnlockedCostumes.Add(entitlements.benefit_id);
+                            Undying.Costumes.CostumeManager.AdditionalUnlockedCostumes.Add(entitlement.benefit_id);
                         }
                     }
                 }
@@ -111,13 +111,13 @@ namespace Undying
                     Debug.Log(request.downloadHandler.text);
 
                     GetDropsEntitlementsResponse response = JsonUtility.FromJson<GetDropsEntitlementsResponse>(request.downloadHandler.text);
-                    foreach (DropEntitlement entitlements in response.data)
+                    foreach (DropEntitlement entitlement in response.data)
                     {
                         // Iterate the entitlements to unlock a costume.
-                        if (entitlements.benefit_id == "Anling_012_Body")
+                        if (entitlement.benefit_id == "Anling_012_Body")
                         {
                             Debug.Log("Anling_012_Body");
-                            Undying.Costumes.CostumeManager.AdditionalUnlockedCostumes.Add(entitlements.benefit_id);
+                            Undying.Costumes.CostumeManager.AdditionalUnlockedCostumes.Add(entitlement.benefit_id);
                         }
                     }
                 }
