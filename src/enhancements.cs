@@ -60,7 +60,7 @@ namespace Undying
 
         private IEnumerator GetDropsEntitlements()
         {
-            string url = TwitchAPIBaseUrl + $"/entitlements/drops?&game_id=513050";
+            string url = TwitchAPIBaseUrl + "/entitlements/drops?game_id=513050";
             using (UnityWebRequest request = UnityWebRequest.Get(url))
             {
                 request.SetRequestHeader("Client-ID", clientId);
